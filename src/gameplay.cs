@@ -54,7 +54,7 @@ public class gameplay : MonoBehaviour
         auCar = GameObject.Find("sndCar").GetComponent<AudioSource>();
         auButton = GameObject.Find("sndButtonClick").GetComponent<AudioSource>();
         dispTime = GameObject.Find("GUI/dispTime").GetComponent<TextMesh>();
-        GameObject.Find("GUI/dispLevel").GetComponent<TextMesh>().text = "Level" + (levelselection.selectedLevel+1).ToString();
+        GameObject.Find("GUI/dispLevel").GetComponent<TextMesh>().text = "Level " + (levelselection.selectedLevel+1).ToString();
         
         // Every listed collider gets both handlers, and buttons are told apart only by GameObject
         // name.
@@ -88,7 +88,7 @@ public class gameplay : MonoBehaviour
         }
         // Elapsed time less totalTime. totalTime is never assigned and stays 0, so the clock is
         // simply the stopwatch reading. The stopwatch starts on the first accelerate, so time
-        // spent waiting on the start line is not counted.
+        // spent waiting on the start line is not counted, nor is a pause with accelerate held.
         tsTotalTime = TimeSpan.FromMilliseconds(stopWatch.Elapsed.TotalMilliseconds - totalTime);
         // Minutes and Seconds are TimeSpan components, not totals, so the display wraps after
         // 59:59 because hours are dropped.
@@ -128,7 +128,7 @@ public class gameplay : MonoBehaviour
 
         if (isAccelerate)
         {
-            if (!stopWatch.IsRunning)
+            if (!stopWatch.IsRunning && !isPaused)
             {
                 stopWatch.Start();
             }
