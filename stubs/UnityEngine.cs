@@ -387,9 +387,14 @@ namespace UnityEngine
     {
         internal static List<GameObject> sceneObjects = new List<GameObject>();
 
+        static List<T> ActiveComponents<T>() where T : Component
+        {
+            return sceneObjects.Where(obj => obj.activeInHierarchy).SelectMany(obj => obj.components.OfType<T>()).ToList();
+        }
+
         internal static List<MonoBehaviour> ActiveBehaviours()
         {
-            return sceneObjects.Where(obj => obj.activeInHierarchy).SelectMany(obj => obj.components.OfType<MonoBehaviour>()).ToList();
+            return ActiveComponents<MonoBehaviour>();
         }
 
         public static void Frame()
@@ -402,7 +407,7 @@ namespace UnityEngine
                     behaviour.Step(phase);
                 }
             }
-            foreach (Rigidbody body in sceneObjects.Where(obj => obj.activeInHierarchy).SelectMany(obj => obj.components.OfType<Rigidbody>()))
+            foreach (Rigidbody body in ActiveComponents<Rigidbody>())
             {
                 body.transform.position += body.velocity * Time.deltaTime;
             }
