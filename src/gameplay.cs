@@ -523,10 +523,6 @@ public class gameplay : MonoBehaviour
         }
         else if (carselection.selectedCar == 1)
         {
-            // The car multiplier is applied a second time here, after maxScore was already doubled
-            // or tripled. Car 1 on a base score of 100 at full time therefore stores and shows
-            // 400.
-            reportScore *= 2;
             leaderboardID = "LEADERBOARD_ID_INTERMEDIATE";
             PlayerPrefs.SetInt("totalscore_intermediate", (PlayerPrefs.GetInt("totalscore_intermediate") + reportScore));
             this.reportScore = PlayerPrefs.GetInt("totalscore_intermediate");
@@ -534,7 +530,6 @@ public class gameplay : MonoBehaviour
         else if (carselection.selectedCar == 2)
         {
             leaderboardID = "LEADERBOARD_ID_EXPERT";
-            reportScore *= 3;
             PlayerPrefs.SetInt("totalscore_expert", (PlayerPrefs.GetInt("totalscore_expert") + reportScore));
             this.reportScore = PlayerPrefs.GetInt("totalscore_expert");
         }

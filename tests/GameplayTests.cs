@@ -300,7 +300,7 @@ public class GameplayTests
     [InlineData(0, 33, 75)]
     [InlineData(0, 34, 65)]
     [InlineData(0, 35, 25)]
-    [InlineData(1, 33, 400)]
+    [InlineData(1, 33, 200)]
     public void ScoreTierFollowsTimeAgainstTheLimitWithTheCarBonus(int carIndex, int seconds, int score)
     {
         Load(car: carIndex);
