@@ -485,57 +485,56 @@ public class gameplay : MonoBehaviour
             maxScore *= 3;
         }
 
-        // This local hides the field of the same name. The local holds this level's score, and
-        // this.reportScore holds the running total for the selected car. The total is what goes to
-        // the leaderboard and to the Total Score label.
-        int reportScore;
+        // This level's score. The field reportScore holds the running total for the selected car,
+        // which goes to the leaderboard and to the Total Score label.
+        int levelScore;
         // Score tiers by whole seconds over the adjusted limit. Example: maxTime 60 gives 100% up
         // to 60 s, 85% up to 63 s, 75% up to 66 s, 65% up to 69 s, and 25% beyond that. The float
         // products are truncated, so a small maxTime makes the 5% band zero wide, and then it
         // matches only when the time already passed the first check.
         if ((int)tsTotalTime.TotalSeconds <= maxTime)
         {
-            reportScore = maxScore;
+            levelScore = maxScore;
         }
         else if ((int)tsTotalTime.TotalSeconds <= maxTime + (int)(maxTime * 0.05f))
         {
-            reportScore = (int)(maxScore * 0.85f);
+            levelScore = (int)(maxScore * 0.85f);
         }
         else if ((int)tsTotalTime.TotalSeconds <= maxTime + (int)(maxTime * 0.1f))
         {
-            reportScore = (int)(maxScore * 0.75f);
+            levelScore = (int)(maxScore * 0.75f);
         }
         else if ((int)tsTotalTime.TotalSeconds <= maxTime + (int)(maxTime * 0.15f))
         {
-            reportScore = (int)(maxScore * 0.65f);
+            levelScore = (int)(maxScore * 0.65f);
         }
         else
         {
-            reportScore = (int)(maxScore * 0.25f);
+            levelScore = (int)(maxScore * 0.25f);
         }
         if (carselection.selectedCar == 0)
         {
             leaderboardID = "LEADERBOARD_ID_NORMAL";
             // Each car keeps its own running total under its own PlayerPrefs key. A missing key
             // reads as 0, so the first clear starts the total from zero.
-            PlayerPrefs.SetInt("totalscore", (PlayerPrefs.GetInt("totalscore") + reportScore));
-            this.reportScore = PlayerPrefs.GetInt("totalscore");
+            PlayerPrefs.SetInt("totalscore", (PlayerPrefs.GetInt("totalscore") + levelScore));
+            reportScore = PlayerPrefs.GetInt("totalscore");
         }
         else if (carselection.selectedCar == 1)
         {
             leaderboardID = "LEADERBOARD_ID_INTERMEDIATE";
-            PlayerPrefs.SetInt("totalscore_intermediate", (PlayerPrefs.GetInt("totalscore_intermediate") + reportScore));
-            this.reportScore = PlayerPrefs.GetInt("totalscore_intermediate");
+            PlayerPrefs.SetInt("totalscore_intermediate", (PlayerPrefs.GetInt("totalscore_intermediate") + levelScore));
+            reportScore = PlayerPrefs.GetInt("totalscore_intermediate");
         }
         else if (carselection.selectedCar == 2)
         {
             leaderboardID = "LEADERBOARD_ID_EXPERT";
-            PlayerPrefs.SetInt("totalscore_expert", (PlayerPrefs.GetInt("totalscore_expert") + reportScore));
-            this.reportScore = PlayerPrefs.GetInt("totalscore_expert");
+            PlayerPrefs.SetInt("totalscore_expert", (PlayerPrefs.GetInt("totalscore_expert") + levelScore));
+            reportScore = PlayerPrefs.GetInt("totalscore_expert");
         }
         if (Application.platform == RuntimePlatform.Android)
         {
-            CommonFunctions.ReportLeaderboardWithGlobalID(this.reportScore);
+            CommonFunctions.ReportLeaderboardWithGlobalID(reportScore);
         }
         allBtns.SetActive(false);
         auCar.Stop();
@@ -552,8 +551,8 @@ public class gameplay : MonoBehaviour
         }
 
         popupLevelCleared.SetActive(true);
-        GameObject.Find("popuplevelcleared/lblScore").GetComponent<TextMesh>().text = "Level Score\n" + reportScore.ToString();
-        GameObject.Find("popuplevelcleared/lblTotalScore").GetComponent<TextMesh>().text = "Total Score\n" + this.reportScore;
+        GameObject.Find("popuplevelcleared/lblScore").GetComponent<TextMesh>().text = "Level Score\n" + levelScore.ToString();
+        GameObject.Find("popuplevelcleared/lblTotalScore").GetComponent<TextMesh>().text = "Total Score\n" + reportScore;
         GameObject.Find("popuplevelcleared/lblTime").GetComponent<TextMesh>().text = "Time - " + dispTime.text;
 
         iTween.ScaleTo(popupLevelCleared, iTween.Hash("y", 1, "time", 0.2f,
